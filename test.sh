@@ -1,0 +1,8 @@
+#!/usr/bin/env bash
+# Builds MellaRio with its tests and runs them under mono; starts Xvfb when there is no DISPLAY.
+set -e
+[ -n "${DISPLAY:-}" ] || exec xvfb-run -a bash "$0"
+cd "$(dirname "$0")"
+dotnet build tests/MellaRio.Tests -v q -nologo
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: *//')
+mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/MellaRio.Tests/bin/Debug/net48/MellaRio.Tests.dll
