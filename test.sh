@@ -5,4 +5,6 @@ set -e
 cd "$(dirname "$0")"
 dotnet build tests/MellaRio.Tests -v q -nologo
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: *//')
-mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/MellaRio.Tests/bin/Debug/net48/MellaRio.Tests.dll
+bin=tests/MellaRio.Tests/bin/Debug/net48
+cp "$packages"/xunit.runner.console/2.9.3/tools/net48/* "$bin"  # logs go beside the runner, the tests' program
+mono "$bin/xunit.console.exe" "$bin/MellaRio.Tests.dll"
