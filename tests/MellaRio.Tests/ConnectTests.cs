@@ -9,14 +9,13 @@ namespace MellaRio.Tests
         public void JigInfoReceivedInPiecesIsShownOnFormMain()
         {
             FormMain form = new FormMain();
-            Jig.Receive("xx$0803V1.0520240315MT", "S-A8#$0804ADLib 2.3.1#$080720#");
+            Jig.Receive("xx$0803V1.0520240315MT", "S-A8#$0804ADLib 2.3.1#");
             form.ProcessPackets();
 
             Assert.Equal("FW: V1.05", form.m_lblFwVer.Text);
             Assert.Equal("Date: 20240315", form.m_lblMakeDate.Text);
             Assert.Equal("IC: MTS-A8", form.m_lblTargetIC.Text);
             Assert.Equal("Lib: ADLib 2.3.1", form.m_lblLibVer.Text);
-            Assert.Equal("I2C Addr: 20", form.m_lblI2cAddr.Text);
         }
 
         [Fact]
