@@ -126,7 +126,7 @@ namespace UnitedUI
 
         private T Add<T>(T control, int x, int y, int width) where T : Control
         {
-            control.SetBounds(x, y, width, control is ListBox || control is DataGridView ? control.Height : 0, BoundsSpecified.Location | BoundsSpecified.Width);
+            control.SetBounds(x, y, width, 0, BoundsSpecified.Location | BoundsSpecified.Width);
             Controls.Add(control);
             return control;
         }
