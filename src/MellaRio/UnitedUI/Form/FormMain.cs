@@ -25,7 +25,7 @@ namespace UnitedUI
         private CheckBox m_chkOneCh, m_chkLog, m_chkFilter;
         private NumericUpDown m_numSenseLoop, m_numAvgCnt;
         private TextBox m_tbChEnable;
-        internal DataGridView m_dgvMon;
+        private DataGridView m_dgvMon;
 
         private TextBox m_tbReadAddr, m_tbReadCnt, m_tbWriteAddr, m_tbWriteVal;
         internal Label m_lblRegResult;

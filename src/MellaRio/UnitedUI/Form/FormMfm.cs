@@ -6,7 +6,7 @@ namespace UnitedUI
 {
     class FormMfm : Form
     {
-        internal TextBox m_tbMfm = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, WordWrap = false, ScrollBars = ScrollBars.Both, Font = new Font(FontFamily.GenericMonospace, 9) };
+        private TextBox m_tbMfm = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, WordWrap = false, ScrollBars = ScrollBars.Both, Font = new Font(FontFamily.GenericMonospace, 9) };
         private Timer m_tmrRefresh = new Timer { Interval = 200 };
 
         public FormMfm()
@@ -31,7 +31,7 @@ namespace UnitedUI
             };
         }
 
-        internal void RefreshMfm()
+        private void RefreshMfm()
         {
             string[] lines = new string[Define.MAX_CH_CNT];
             for (int i = 0; i < Define.MAX_CH_CNT; i++)
