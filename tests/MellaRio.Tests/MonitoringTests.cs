@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -87,6 +88,27 @@ namespace MellaRio.Tests
 
             Assert.Equal(" 1312 -23.975", Define.MonData.GetData(0).GetMfmDataString());
             Assert.Equal(" 1312 -959", Define.MonData.GetData(8).GetMfmDataString());
+        }
+
+        [Fact]
+        public void MfmWindowRefreshKeepsItsScroll()
+        {
+            Define.LoginId = Define.LoginIds.Admin;
+            Define.FrmMain = new FormMain();
+            FormMfm form = new FormMfm();
+            form.Show();
+            form.ClientSize = new Size(300, 100);
+            // the user scrolls the narrow window, then a refresh shows new values
+            foreach (string mfm in new[] { "1045203F", "2045203F" })
+            {
+                form.m_pnlMfm.AutoScrollPosition = new Point(200, 10);
+                Jig.Receive("$079001" + string.Concat(Enumerable.Repeat(mfm, 9)) + "#");
+                for (int i = 0; i < 30; i++) { System.Threading.Thread.Sleep(10); Application.DoEvents(); }
+            }
+
+            Assert.Contains(" -22.375 ", form.m_lblMfm.Text);
+            Assert.Equal(new Point(-200, -10), form.m_pnlMfm.AutoScrollPosition);
+            form.Close();
         }
 
         [Theory]

@@ -6,14 +6,17 @@ namespace UnitedUI
 {
     class FormMfm : Form
     {
-        private TextBox m_tbMfm = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, WordWrap = false, ScrollBars = ScrollBars.Both, Font = new Font(FontFamily.GenericMonospace, 9) };
+        // a label in a scrolling panel: a new text keeps the panel's scroll, a text box would go back to the top left
+        internal Panel m_pnlMfm = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
+        internal Label m_lblMfm = new Label { AutoSize = true, Font = new Font(FontFamily.GenericMonospace, 9) };
         private Timer m_tmrRefresh = new Timer { Interval = 200 };
 
         public FormMfm()
         {
             Text = "MFM";
             ClientSize = new Size(Define.LoginId == Define.LoginIds.Admin ? 900 : 300, 200);
-            Controls.Add(m_tbMfm);
+            m_pnlMfm.Controls.Add(m_lblMfm);
+            Controls.Add(m_pnlMfm);
             m_tmrRefresh.Tick += (s, e) => RefreshMfm();
             Load += (s, e) =>
             {
@@ -38,7 +41,7 @@ namespace UnitedUI
             {
                 lines[i] = (i == Define.DM_CH_CNT ? "DM " : "CH" + (i + 1)) + Define.MonData.GetData(i).GetMfmDataString();
             }
-            m_tbMfm.Lines = lines;
+            m_lblMfm.Text = string.Join(Environment.NewLine, lines);
         }
     }
 }
