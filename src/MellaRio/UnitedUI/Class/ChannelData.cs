@@ -198,7 +198,7 @@ namespace UnitedUI
 
             for (int i = 0; i <= max; i++)
             {
-                if (m_iChannel == 8)
+                if (m_iChannel == Define.DM_CH_CNT)
                 {
                     result += string.Format(" {0}", m_MfmData[i].Reference);
                 }

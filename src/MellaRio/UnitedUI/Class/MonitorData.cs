@@ -34,7 +34,7 @@ namespace UnitedUI
                 m_baChEnable[i] = true;
                 m_mfmLog[i] = new MonitoringLog();
                 m_mfmLog[i].Path = string.Format(Application.StartupPath + "\\log\\mfm\\");
-                if (i == 8)
+                if (i == Define.DM_CH_CNT)
                 {
                     Define.TouchLog.HeaderText += " CH_DM(%)";
                     Define.PercentLog.HeaderText += " CH_DM(%)";
@@ -106,7 +106,7 @@ namespace UnitedUI
 
         public void SetTouch(string touchStr)
         {
-            bool[] value = new bool[8];
+            bool[] value = new bool[Define.DM_CH_CNT];
             try
             {
                 Function.IntToBinArr(Convert.ToInt16(touchStr, 16), value);
@@ -116,7 +116,7 @@ namespace UnitedUI
                 SystemLog.ERROUT(e.Message);
                 SystemLog.ERROUT(e.StackTrace);
             }
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Define.DM_CH_CNT; i++)
             {
                 m_listChannelData[i].Touch = value[i];
             }

@@ -6,7 +6,7 @@ namespace UnitedUI
 {
     class Packet : PacketBase
     {
-        private string[] m_asMfmData = new string[9];
+        private string[] m_asMfmData = new string[Define.MAX_CH_CNT];
 
         public Packet(string recvdata) { RecvSet(recvdata); }
 

@@ -26,7 +26,7 @@ namespace UnitedUI
         public static MonitoringLog TouchLog { get; set; } = new MonitoringLog();
         public static MonitoringLog PercentLog { get; set; } = new MonitoringLog();
 
-        public static double[] Threshold { get; set; } = new double[9];
+        public static double[] Threshold { get; set; } = new double[MAX_CH_CNT];
 
         public static FormLogin FrmLogin { get; set; }
         public static FormMain FrmMain { get; set; }
