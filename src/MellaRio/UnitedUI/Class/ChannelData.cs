@@ -133,7 +133,7 @@ namespace UnitedUI
 
         private void Average()
         {
-            double dPercent = (double)m_dSumPercent;
+            double dPercent = m_dSumPercent;
             dPercent /= Define.AvgCnt;
             dPercent /= Define.SenseLoop;
             dPercent *= C_BIT_UNIT_VAL;
@@ -145,7 +145,7 @@ namespace UnitedUI
 
         private void AverageOver()
         {
-            double dPercent = (double)m_dSumPercent;
+            double dPercent = m_dSumPercent;
             dPercent /= m_iDCnt;
             dPercent /= Define.SenseLoop;
             dPercent *= C_BIT_UNIT_VAL;

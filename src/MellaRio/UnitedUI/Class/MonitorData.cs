@@ -33,18 +33,18 @@ namespace UnitedUI
                 m_listChannelData.Add(new ChannelData(i));
                 m_baChEnable[i] = true;
                 m_mfmLog[i] = new MonitoringLog();
-                m_mfmLog[i].Path = string.Format(Application.StartupPath + "\\log\\mfm\\");
+                m_mfmLog[i].Path = Application.StartupPath + "\\log\\mfm\\";
                 if (i == Define.DM_CH_CNT)
                 {
                     Define.TouchLog.HeaderText += " CH_DM(%)";
                     Define.PercentLog.HeaderText += " CH_DM(%)";
-                    m_mfmLog[i].PrefixFileName = string.Format("MFM_DATA_CH_DM");
+                    m_mfmLog[i].PrefixFileName = "MFM_DATA_CH_DM";
                 }
                 else
                 {
                     Define.TouchLog.HeaderText += string.Format(" CH_{0}", i + 1);
                     Define.PercentLog.HeaderText += string.Format(" CH_{0}", i + 1);
-                    m_mfmLog[i].PrefixFileName = string.Format("MFM_DATA_CH_{0}", (i + 1).ToString());
+                    m_mfmLog[i].PrefixFileName = string.Format("MFM_DATA_CH_{0}", i + 1);
                 }
                 int max = Define.LoginId == Define.LoginIds.Admin ? (Define.MAX_MFM_CNT - 1): 0;
                 for (int j = 0; j <= max; j++)
