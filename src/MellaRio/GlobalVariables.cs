@@ -15,7 +15,7 @@ namespace Class
         public delegate void DelDisplayChipId(string chipId);
         public DelDisplayChipId delDisplayChipId;
 
-        public delegate void DelDisplayMonInverval(UInt16 speed);
+        public delegate void DelDisplayMonInverval(UInt16 interval);
         public DelDisplayMonInverval delDisplayMonInterval;
 
         public bool gMonLogEnabled = false;
